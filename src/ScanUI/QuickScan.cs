@@ -37,7 +37,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
         public string csrfToken { get; set; }
         public string csrfCookie { get; set; }
         public string ScanMethod { get; set; }
-        private readonly string DefaultSetUpPath = Application.StartupPath + "\\ScanDefault.xml";
+        private readonly string DefaultSetUpPath = Application.StartupPath + Path.DirectorySeparatorChar + "ScanDefault.xml";
         private IntPtr hdib;
         private readonly Api.DocumentsController documentsController = new Api.DocumentsController();
         private readonly ArrayList arrFilePathObj = new ArrayList();

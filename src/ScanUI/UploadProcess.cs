@@ -105,8 +105,8 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
 
                         // GetThumbnailImage needs an abort delegate. ThumbnailCallback returns
                         // false, so the thumbnail is never aborted.
-                        img.GetThumbnailImage(64, 64, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero).Save(CommonMethod.UploadPendingPath + @"\" + "Preview" + @"\" + temp_fileName);
-                        img.Save(CommonMethod.UploadPendingPath + @"\" + temp_fileName);
+                        img.GetThumbnailImage(64, 64, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero).Save(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + temp_fileName);
+                        img.Save(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + temp_fileName);
                         // Image.FromFile keeps the source file locked until the image is disposed.
                         img.Dispose();
                         img = null;
@@ -140,12 +140,12 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                 for (int i = 0; i < arrFilePathObj.Count; i++) {
                     string temp_fileName = DocID.ToString() + "_" + Convert.ToString(i + 1) + ".jpg";
 
-                    if (!File.Exists(CommonMethod.UploadPendingPath + @"\" + "Preview" + @"\" + temp_fileName))
+                    if (!File.Exists(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + temp_fileName))
                         continue;
 
                     logger.Debug("Uploading thumbnail #{0}...", (i + 1));
 
-                    bool tempBool = UploadThisImage(CommonMethod.UploadPendingPath + @"\" + "Preview" + @"\" + temp_fileName, temp_fileName, DbServerIP, ThumbUPFolderName);
+                    bool tempBool = UploadThisImage(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + temp_fileName, temp_fileName, DbServerIP, ThumbUPFolderName);
                     SetStatusValue("Uploading Thumbnails " + Convert.ToString(i + 1) + " of " + Convert.ToString(arrFilePathObj.Count));
 
                     if (!tempBool) {
@@ -160,12 +160,12 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                 for (int i = 0; i < arrFilePathObj.Count; i++) {
                     string temp_fileName = DocID.ToString() + "_" + Convert.ToString(i + 1) + ".jpg";
 
-                    if (!File.Exists(CommonMethod.UploadPendingPath + @"\" + temp_fileName))
+                    if (!File.Exists(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + temp_fileName))
                         continue;
 
                     logger.Debug("Uploading image #{0}...", (i + 1));
 
-                    bool tempBool = UploadThisImage(CommonMethod.UploadPendingPath + @"\" + temp_fileName, temp_fileName, DocServerIp, ImageUPFolderName);
+                    bool tempBool = UploadThisImage(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + temp_fileName, temp_fileName, DocServerIp, ImageUPFolderName);
                     SetStatusValue("Uploading Image " + Convert.ToString(i + 1) + " of " + Convert.ToString(arrFilePathObj.Count));
 
                     if (tempBool) {

@@ -12,7 +12,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
     /// </summary>
     public class frmScanSettings : Form {
         public Form fromFormName;
-        readonly string DefaultSetUpPath = Application.StartupPath + "\\ScanDefault.xml";
+        readonly string DefaultSetUpPath = Application.StartupPath + Path.DirectorySeparatorChar + "ScanDefault.xml";
         // declarations
         #region Window Designer Variables
 

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Drawing;
+using System.IO;
 using System.Reflection;
 using System.ServiceModel;
 using System.Web;
@@ -11,7 +12,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
 {
   public class CommonMethod
   {
-    static readonly string DefaultSetUpPath = Application.StartupPath + @"\ScanDefault.xml";
+    static readonly string DefaultSetUpPath = Application.StartupPath + Path.DirectorySeparatorChar + "ScanDefault.xml";
 
     public static string DriveName { get; set; }
     public static string FileName { get; set; }
@@ -284,7 +285,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
         string[] path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Split('\\');
         if (string.IsNullOrEmpty(DriveName))
           DriveName = path[0];
-        imagePath = DriveName + @"\ScannedImages\" + patientID + @"\" + docLevel + @"\" + DateTime.Today.ToShortDateString().Replace('/', '-') + @"";
+        imagePath = DriveName + Path.DirectorySeparatorChar + "ScannedImages" + Path.DirectorySeparatorChar + patientID + Path.DirectorySeparatorChar + docLevel + Path.DirectorySeparatorChar + DateTime.Today.ToShortDateString().Replace('/', '-') + @"";
         if (!System.IO.Directory.Exists(imagePath))
           System.IO.Directory.CreateDirectory(imagePath);
 
@@ -295,7 +296,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
       {
         MessageBox.Show("Failed to create or Access Directory !.\nUnauthorized Access or Disk Full", "Directory", MessageBoxButtons.OK, MessageBoxIcon.Information);
       }
-      return imagePath + "\\" + FileName + fileExt;
+      return imagePath + Path.DirectorySeparatorChar + FileName + fileExt;
     }
 
     public static void SetUploadServerIPXML(string ip)
@@ -304,11 +305,11 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
       string[] path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Split('\\');
       if (string.IsNullOrEmpty(DriveName))
         DriveName = path[0];
-      string fullPath = DriveName + @"\RIS\" + filePath;
-      UploadPendingPath = DriveName + @"\RIS\Pending";
-      if (!System.IO.Directory.Exists(DriveName + @"\RIS\Pending\Preview"))
+      string fullPath = DriveName + Path.DirectorySeparatorChar + "RIS" + Path.DirectorySeparatorChar + filePath;
+      UploadPendingPath = DriveName + Path.DirectorySeparatorChar + "RIS" + Path.DirectorySeparatorChar + "Pending";
+      if (!System.IO.Directory.Exists(DriveName + Path.DirectorySeparatorChar + "RIS" + Path.DirectorySeparatorChar + "Pending" + Path.DirectorySeparatorChar + "Preview"))
       {
-        System.IO.Directory.CreateDirectory(DriveName + @"\RIS\Pending\Preview");
+        System.IO.Directory.CreateDirectory(DriveName + Path.DirectorySeparatorChar + "RIS" + Path.DirectorySeparatorChar + "Pending" + Path.DirectorySeparatorChar + "Preview");
       }
       if (!System.IO.File.Exists(fullPath))
       {
@@ -349,7 +350,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
         string[] path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Split('\\');
         if (string.IsNullOrEmpty(DriveName))
           DriveName = path[0];
-        string folderPath = DriveName + @"\ScannedImages\" + patientID;
+        string folderPath = DriveName + Path.DirectorySeparatorChar + "ScannedImages" + Path.DirectorySeparatorChar + patientID;
         if (System.IO.Directory.Exists(folderPath))
           System.IO.Directory.Delete(folderPath, true);
       }
