@@ -83,9 +83,10 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
         /// </summary>
         private void DisplaySettings() {
             CommonMethod.GetSettings("Custom");
-            cmbResolution.SelectedValue = CommonMethod.Resolution;
-            cmbScanType.SelectedValue = CommonMethod.ScanType;
-            lstScanSize.SelectedValue = CommonMethod.ScanSize;
+            // The bound values are strings, so the numbers are matched as text.
+            cmbResolution.SelectedValue = Convert.ToString(CommonMethod.Resolution);
+            cmbScanType.SelectedValue = Convert.ToString(CommonMethod.ScanType);
+            lstScanSize.SelectedValue = Convert.ToString(CommonMethod.ScanSize);
             chkEnableDual.Checked = CommonMethod.DualScan;
             chkSetUsDefault.Checked = false;
         }
