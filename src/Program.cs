@@ -139,7 +139,7 @@ namespace Zalviria.Exa.DocScan.WinApp
         // Decrypt query string parameters
         if (!query.StartsWith("?1="))
         {
-          query = Encryption.DecryptString(query, "ENCRYPTION_KEY_PLACEHOLDER");
+          query = Encryption.DecryptString(query.Substring(1), "ENCRYPTION_KEY_PLACEHOLDER");
         }
 
         var args = System.Web.HttpUtility.ParseQueryString(query);

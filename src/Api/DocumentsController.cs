@@ -27,8 +27,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Api
             // session and CSRF values are masked.
             var fullUrl = String.Format("{0} {1}", request.Method, client.BuildUri(request));
 
-            // The message says "document types" although this is the session check.
-            logger.Debug("Getting document types, URL: \"{0}\"", Redact(fullUrl, sessionID));
+            logger.Debug("Checking session, URL: \"{0}\"", Redact(fullUrl, sessionID));
 
             var response = client.Execute(request);
             // Valid comes back as a string, so the accepted spellings are compared below.
