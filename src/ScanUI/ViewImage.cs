@@ -109,11 +109,16 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
         {
             this.tmrServer.Enabled = false;
             this.tmrServer.Stop();
-            if (eztwain.OpenDefaultSource() || (eztwain.GetSourceList() && eztwain.SelectImageSource(Handle)))
+            if (eztwain.OpenDefaultSource())
             {
                 SourceName = eztwain.DefaultSourceName();
             }
-            else if (!eztwain.GetSourceList())
+            else if (eztwain.GetSourceList())
+            {
+                if (eztwain.SelectImageSource(Handle))
+                    SourceName = eztwain.DefaultSourceName();
+            }
+            else
             {
                 this.lblError.Text = "No TWAIN devices found!";
                 this.lblError.Visible = true;
