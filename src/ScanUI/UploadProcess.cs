@@ -74,10 +74,9 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
 
                 // The work runs on its own thread so the window stays responsive, and that thread
                 // sets DialogResult when it finishes.
+                CheckForIllegalCrossThreadCalls = false;
                 BackgroundThread = new Thread(PerformImageProcess);
                 BackgroundThread.Start();
-
-                CheckForIllegalCrossThreadCalls = false;
             } catch (Exception exp) {
                 logger.Error(exp, "UploadProcess failed! Setting dialog result to Cancel...");
 
@@ -110,19 +109,24 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                         // Image.FromFile keeps the source file locked until the image is disposed.
                         img.Dispose();
                         img = null;
-                    } catch { }
+                    } catch {
+                        if (null != img)
+                            img.Dispose();
+                        img = null;
+                    }
                 }
 
-                UploadThumb();
+                bool uploaded = UploadThumb();
 
                 // This is set once UploadThumb returns, including after an early return on a
-                // failed upload, so the window can then close.
+                // failed upload, so the window can then close; a failure closes it as Cancel.
                 UpStatus = true;
 
-                this.DialogResult = DialogResult.OK;
+                this.DialogResult = uploaded ? DialogResult.OK : DialogResult.Cancel;
             } catch (Exception exp) {
                 logger.Error(exp, "Error while performing image processing!");
 
+                UpStatus = true;
                 this.DialogResult = DialogResult.Cancel;
             } finally {
                 if (null != img)
@@ -133,9 +137,9 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
         /// <summary>
         /// Every thumbnail is uploaded before any full image. The first failure stops both loops,
         /// and the count is only sent to the server when no image upload failed. The "of" total
-        /// counts skipped pages too.
+        /// counts skipped pages too. Returns false when an upload or the count update failed.
         /// </summary>
-        private void UploadThumb() {
+        private bool UploadThumb() {
             try {
                 for (int i = 0; i < arrFilePathObj.Count; i++) {
                     string temp_fileName = DocID.ToString() + "_" + Convert.ToString(i + 1) + ".jpg";
@@ -150,7 +154,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
 
                     if (!tempBool) {
                         logger.Error("Thumbnail #{0}, upload failed! Abandoning further uploads...", (i + 1));
-                        return;
+                        return false;
                     }
                 }
 
@@ -172,7 +176,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                         imagesUploadCount++;
                     } else {
                         logger.Error("Image #{0}, upload failed! Abandoning further uploads...", (i + 1));
-                        return;
+                        return false;
                     }
                 }
 
@@ -180,7 +184,9 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                     logger.Error("Failed to update server with final image upload count!");
 
                     MessageBox.Show("Failed to update server with final image upload count! Please try again...", "Upload Failed!", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    return false;
                 }
+                return true;
             } catch (Exception exp) {
                 logger.Error(exp, "Error while uploading!");
 

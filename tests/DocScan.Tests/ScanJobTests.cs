@@ -182,6 +182,29 @@ namespace Zalviria.Exa.DocScan.Tests
         }
 
         [Fact]
+        public void UploadProcess_ReportsAFailedUploadOrCount_AsCancelled()
+        {
+            Scratch.LoadScanner(true);
+            CommonMethod.SetUploadServerIPXML("127.0.0.1");
+            var pages = new ArrayList(Directory.GetFiles(Environment.GetEnvironmentVariable("SCANNER_PAGES")));
+
+            Ui.Run(() =>
+            {
+                // The server refuses the pages of a document it doesn't hold.
+                var texts = Ui.ClosingMessageBoxes(() =>
+                    Assert.Equal(DialogResult.Cancel, new UploadProcess(pages, 999999, "Preview", "", "127.0.0.1", "", server.Target, 42, DocumentServer.Session, DocumentServer.Token, DocumentServer.Cookie).ShowDialog()));
+                Assert.Equal(new[] { "One or more images failed to upload! Please try again..." }, texts);
+
+                texts = Ui.ClosingMessageBoxes(() =>
+                    Assert.Equal(DialogResult.Cancel, new UploadProcess(new ArrayList(), 999999, "Preview", "", "127.0.0.1", "", server.Target, 42, DocumentServer.Session, DocumentServer.Token, DocumentServer.Cookie).ShowDialog()));
+                Assert.Equal(new[] { "Failed to update server with final image upload count! Please try again..." }, texts);
+
+                // With the session gone the final count call throws, and the window still closes.
+                Assert.Equal(DialogResult.Cancel, new UploadProcess(new ArrayList(), 1, "Preview", "", "127.0.0.1", "", server.Target, 42, "ended-session", DocumentServer.Token, DocumentServer.Cookie).ShowDialog());
+            });
+        }
+
+        [Fact]
         public void Heartbeat_EveryFiveMinutes_WhileTheWindowIsOpen()
         {
             Ui.Run(() =>

@@ -157,7 +157,7 @@ namespace Zalviria.Exa.DocScan.Tests
     {
         /// <summary>
         /// Runs a window's work on a thread of its own, so Application.Exit from the program ends
-        /// only that thread's message loop.
+        /// only that thread's message loop; a window that can't be closed fails the test.
         /// </summary>
         public static void Run(Action action)
         {
@@ -168,8 +168,9 @@ namespace Zalviria.Exa.DocScan.Tests
                 catch (Exception e) { error = e; }
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
-            thread.Join();
+            Assert.True(thread.Join(TimeSpan.FromMinutes(1)), "A window did not close.");
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }
