@@ -167,6 +167,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                         if (!hasAutoFeeder)
                         {
                             MessageBox.Show("Your scanner do not have Auto Feed facility.\nPlease select Flat Bed and click ScanNow.", "Document Scan", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            eztwain.CloseSource();
                             return;
                         }
                         eztwain.SetMultiTransfer(true);
@@ -222,6 +223,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                                 this.ImagesScanned++;
                             }
                             eztwain.DIB_Free(hdib);
+                            hdib = IntPtr.Zero;
                         } while (eztwain.State() > 5);
                     }
                     else
@@ -255,6 +257,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                             }
                         }
                         eztwain.DIB_Free(hdib);
+                        hdib = IntPtr.Zero;
                     }
                     // The scanner is released before the upload dialog, so it is not held while
                     // files are sent.
@@ -295,6 +298,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                         }
                         catch
                         {
+                            Cursor = Cursors.Default;
                             MessageBox.Show("Server Connection failed", "Failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             return;
                         }

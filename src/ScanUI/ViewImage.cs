@@ -201,6 +201,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                 if (!eztwain.HasFeeder())
                 {
                     MessageBox.Show("Your scanner do not have Auto Feed facility.\nPlease select Flat Bed and click ScanNow.", "Document Scan", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    eztwain.CloseSource();
                     return;
                 }
                 eztwain.SetMultiTransfer(true);
@@ -254,6 +255,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                         MessageBox.Show("Scanned document is empty!.", "Document Scan", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                     eztwain.DIB_Free(hdib);
+                    hdib = IntPtr.Zero;
                 } while (scanWith && eztwain.State() > 5);
             }
             catch
