@@ -166,8 +166,8 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
         }
 
         /// <summary>
-        /// frmScanSettings activates this form after a save and leaves it disabled; the saved
-        /// profile is selected, reloaded and the form enabled again.
+        /// frmScanSettings activates this form after a save; the saved profile is selected and
+        /// reloaded.
         /// </summary>
         private void ViewImage_Activated(object sender, EventArgs e)
         {
@@ -177,7 +177,6 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
             UpdateStatus = null;
             if (profile.Checked) LoadProfile();
             else profile.Checked = true;
-            this.Enabled = true;
         }
 
         /// <summary>

@@ -126,7 +126,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                 }
 
                 fromFormName.Activate();
-                this.Hide();
+                this.Close();
                 this.Dispose();
             } catch {
                 MessageBox.Show("Unable to Save Settings!.", "Save Failed", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
