@@ -290,7 +290,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
           System.IO.Directory.CreateDirectory(imagePath);
 
         DateTime d_time = DateTime.Now;
-        FileName = d_time.Day.ToString() + d_time.Month.ToString() + d_time.Year.ToString() + d_time.Hour.ToString() + d_time.Minute.ToString() + d_time.Second.ToString() + d_time.Millisecond.ToString();
+        FileName = d_time.ToString("ddMMyyyyHHmmssfff", System.Globalization.CultureInfo.InvariantCulture);
       }
       catch
       {
