@@ -34,7 +34,9 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
       MemoryStream memoryStream = new MemoryStream(EncryptedData);
       CryptoStream cryptoStream = new CryptoStream(memoryStream, Decryptor, CryptoStreamMode.Read);
       byte[] PlainText = new byte[EncryptedData.Length];
-      int DecryptedCount = cryptoStream.Read(PlainText, 0, PlainText.Length);
+      int DecryptedCount = 0, ReadCount;
+      while ((ReadCount = cryptoStream.Read(PlainText, DecryptedCount, PlainText.Length - DecryptedCount)) > 0)
+        DecryptedCount += ReadCount;
       memoryStream.Close();
       cryptoStream.Close();
       return System.Text.Encoding.Unicode.GetString(PlainText, 0, DecryptedCount);
