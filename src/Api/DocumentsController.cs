@@ -102,10 +102,9 @@ namespace Zalviria.Exa.DocScan.WinApp.Api
             request.AddParameter("has_deleted", false);
             request.AddParameter("document_source", "SD");
             request.AddParameter("has_completed", false);
-            // The note is JSON built by hand. Backslashes are escaped first so the escapes added
-            // for quotes are not doubled. Only Environment.NewLine is turned into \r\n, so a lone
-            // \n passes through as-is. A null Notes throws.
-            request.AddParameter("patientDocumentNote","{\"note\":\"" + Notes.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace(System.Environment.NewLine, "\\r\\n") + "\",\"createdBy\":\"" + ScannedByID.ToString() + "\",\"createddt\":\"" + curr_datetime + "\"}");
+            // The note is JSON built by hand; the serializer quotes the note and escapes its quotes,
+            // backslashes, line breaks and other control characters.
+            request.AddParameter("patientDocumentNote","{\"note\":" + new JavaScriptSerializer().Serialize(Notes) + ",\"createdBy\":\"" + ScannedByID.ToString() + "\",\"createddt\":\"" + curr_datetime + "\"}");
             // The record starts incomplete with zero pages. UpdatePatientDocumentsCount later sets
             // has_completed and the real count.
             request.AddParameter("documents_uploaded", 0);

@@ -22,7 +22,7 @@ namespace Zalviria.Exa.DocScan.Tests
 
         private long CreateRecord(string docLevel)
         {
-            return controller.UploadDocuments(42, 1, 3, docLevel, "Referral", "line \"one\"" + Environment.NewLine + "two", "", "", 7, "tech", 1, "", server.Target, 5, "Quick", false, DocumentServer.Session);
+            return controller.UploadDocuments(42, 1, 3, docLevel, "Referral", "line \"one\"\r\ntwo", "", "", 7, "tech", 1, "", server.Target, 5, "Quick", false, DocumentServer.Session);
         }
 
         [Fact]
