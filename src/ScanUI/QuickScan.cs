@@ -149,10 +149,9 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                 if (this.cmbDocType.SelectedItem != null && this.cmbDocType.SelectedItem.ToString() != "select")
                 {
                     bool scanWith = this.rbAutoFeeder.Checked;
-                    int ScanWith = Convert.ToInt32(scanWith);
                     // The choice is saved before scanning, so the next launch restores it even if
                     // this scan fails.
-                    CommonMethod.UpdateSetup_ScanWith(ScanWith == 1);
+                    CommonMethod.UpdateSetup_ScanWith(scanWith);
                     eztwain.SetHideUI(true);
                     eztwain.SetIndicators(true);
                     if (eztwain.OpenDefaultSource() == false)
@@ -161,7 +160,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                         return;
                     }
                     string imagePath;
-                    if (ScanWith == 1)
+                    if (scanWith)
                     {
                         bool hasAutoFeeder = eztwain.HasFeeder();
                         if (!hasAutoFeeder)
@@ -272,12 +271,12 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                             // insert a record in database with the following details.
                             long DocumentID = this.documentsController.UploadDocuments(this.PatientID, this.OfficeID, this.ScheduleID, this.DocLevel, strDocType, this.txtNotes.Text, SystemIP, SystemName, this.ScannedByID, this.ScannedByName, this.arrFilePathObj.Count, DocServerIP,
                                                     Target, this.StudyID, this.ScanMethod, false, this.SessionID);
-                            string strAction = "Preview";
-                            string strNotes = "";
+                            string thumbUploadFolder = "Preview";
+                            string imageUploadFolder = "";
                             //Uploading Processbar	
-                            Form fPreview = new UploadProcess(this.arrFilePathObj, DocumentID, strAction, strNotes, DBServerIP, DocServerIP, Target, this.PatientID, this.SessionID, csrfToken, csrfCookie);
-                            fPreview.ShowInTaskbar = false;
-                            if (fPreview.ShowDialog() == DialogResult.OK)
+                            Form uploadProcess = new UploadProcess(this.arrFilePathObj, DocumentID, thumbUploadFolder, imageUploadFolder, DBServerIP, DocServerIP, Target, this.PatientID, this.SessionID, csrfToken, csrfCookie);
+                            uploadProcess.ShowInTaskbar = false;
+                            if (uploadProcess.ShowDialog() == DialogResult.OK)
                             {
                                 ImagesScanned = 0;
                                 this.arrFilePathObj.Clear();
@@ -294,7 +293,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                                 Cursor = Cursors.Default;
                                 MessageBox.Show("Cancelled/Failed. Try again!", "Document Scan", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             }
-                            fPreview.Dispose();
+                            uploadProcess.Dispose();
                         }
                         catch
                         {

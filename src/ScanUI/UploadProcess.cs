@@ -94,7 +94,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
             Image img = null;
             try {
                 for (int i = 0; i < arrFilePathObj.Count; i++) {
-                    string temp_fileName = Convert.ToString(DocID) + "_" + Convert.ToString(i + 1) + ".jpg";
+                    string fileName = Convert.ToString(DocID) + "_" + Convert.ToString(i + 1) + ".jpg";
 
                     if (!File.Exists(arrFilePathObj[i].ToString()))
                         continue;
@@ -104,8 +104,8 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
 
                         // GetThumbnailImage needs an abort delegate. ThumbnailCallback returns
                         // false, so the thumbnail is never aborted.
-                        img.GetThumbnailImage(64, 64, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero).Save(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + temp_fileName);
-                        img.Save(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + temp_fileName);
+                        img.GetThumbnailImage(64, 64, new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero).Save(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + fileName);
+                        img.Save(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + fileName);
                         // Image.FromFile keeps the source file locked until the image is disposed.
                         img.Dispose();
                         img = null;
@@ -116,10 +116,10 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                     }
                 }
 
-                bool uploaded = UploadThumb();
+                bool uploaded = UploadThumbsAndImages();
 
-                // This is set once UploadThumb returns, including after an early return on a
-                // failed upload, so the window can then close; a failure closes it as Cancel.
+                // This is set once UploadThumbsAndImages returns, including after an early return on
+                // a failed upload, so the window can then close; a failure closes it as Cancel.
                 UpStatus = true;
 
                 this.DialogResult = uploaded ? DialogResult.OK : DialogResult.Cancel;
@@ -139,20 +139,20 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
         /// and the count is only sent to the server when no image upload failed. The "of" total
         /// counts skipped pages too. Returns false when an upload or the count update failed.
         /// </summary>
-        private bool UploadThumb() {
+        private bool UploadThumbsAndImages() {
             try {
                 for (int i = 0; i < arrFilePathObj.Count; i++) {
-                    string temp_fileName = DocID.ToString() + "_" + Convert.ToString(i + 1) + ".jpg";
+                    string fileName = DocID.ToString() + "_" + Convert.ToString(i + 1) + ".jpg";
 
-                    if (!File.Exists(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + temp_fileName))
+                    if (!File.Exists(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + fileName))
                         continue;
 
                     logger.Debug("Uploading thumbnail #{0}...", (i + 1));
 
-                    bool tempBool = UploadThisImage(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + temp_fileName, temp_fileName, DbServerIP, ThumbUPFolderName);
+                    bool uploaded = UploadThisImage(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + "Preview" + Path.DirectorySeparatorChar + fileName, fileName, DbServerIP, ThumbUPFolderName);
                     SetStatusValue("Uploading Thumbnails " + Convert.ToString(i + 1) + " of " + Convert.ToString(arrFilePathObj.Count));
 
-                    if (!tempBool) {
+                    if (!uploaded) {
                         logger.Error("Thumbnail #{0}, upload failed! Abandoning further uploads...", (i + 1));
                         return false;
                     }
@@ -162,17 +162,17 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                 // can be lower than arrFilePathObj.Count.
                 int imagesUploadCount = 0;
                 for (int i = 0; i < arrFilePathObj.Count; i++) {
-                    string temp_fileName = DocID.ToString() + "_" + Convert.ToString(i + 1) + ".jpg";
+                    string fileName = DocID.ToString() + "_" + Convert.ToString(i + 1) + ".jpg";
 
-                    if (!File.Exists(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + temp_fileName))
+                    if (!File.Exists(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + fileName))
                         continue;
 
                     logger.Debug("Uploading image #{0}...", (i + 1));
 
-                    bool tempBool = UploadThisImage(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + temp_fileName, temp_fileName, DocServerIp, ImageUPFolderName);
+                    bool uploaded = UploadThisImage(CommonMethod.UploadPendingPath + Path.DirectorySeparatorChar + fileName, fileName, DocServerIp, ImageUPFolderName);
                     SetStatusValue("Uploading Image " + Convert.ToString(i + 1) + " of " + Convert.ToString(arrFilePathObj.Count));
 
-                    if (tempBool) {
+                    if (uploaded) {
                         imagesUploadCount++;
                     } else {
                         logger.Error("Image #{0}, upload failed! Abandoning further uploads...", (i + 1));
@@ -214,17 +214,17 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
         /// is logged but still returns true. Any exception returns false.
         /// </summary>
         private bool UploadThisImage(string localfileName, string imgName, string ip, string uploadFolder) {
-            bool tempBool = false;
+            bool uploaded = false;
             try {
                 string MD5Sum;
                 using (var md5 = MD5.Create()) {
                     using (Stream stream = File.OpenRead(localfileName)) {
                         MD5Sum = BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty).ToLower();
-                        tempBool = documentsControllerObj.MoveDocumentstoServer(localfileName, imgName, uploadFolder, Target, PatientID, DocID, MD5Sum, SessionID);
+                        uploaded = documentsControllerObj.MoveDocumentstoServer(localfileName, imgName, uploadFolder, Target, PatientID, DocID, MD5Sum, SessionID);
                     }
                 }
 
-                if (tempBool) {
+                if (uploaded) {
                     logger.Info("File \"{0}\" was processed by server, MD5 Hash: \"{1}\"", localfileName, MD5Sum);
 
                     try {
@@ -248,7 +248,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
                 this.Hide();
             }
 
-            return tempBool;
+            return uploaded;
         }
 
         private byte[] GetByteContent(string localfileName) {

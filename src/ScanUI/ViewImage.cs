@@ -307,10 +307,10 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
             {
                 long DocumentID = this.documentsController.UploadDocuments(this.PatientID, this.OfficeID, this.ScheduleID, this.DocLevel, this.cmbDocType.Text, this.txtNotes.Text, SystemIP, SystemName, this.ScannedByID, this.ScannedByName, arrFilePathObj.Count, DocServerIP,
                                         Target, this.StudyID, this.ScanMethod, this.chkReview.Checked, this.SessionID);
-                Form fPreview = new UploadProcess(arrFilePathObj, DocumentID, "Preview", "", DBServerIP, DocServerIP, Target, this.PatientID, this.SessionID, csrfToken, csrfCookie);
-                fPreview.ShowInTaskbar = false;
-                DialogResult result = fPreview.ShowDialog();
-                fPreview.Dispose();
+                Form uploadProcess = new UploadProcess(arrFilePathObj, DocumentID, "Preview", "", DBServerIP, DocServerIP, Target, this.PatientID, this.SessionID, csrfToken, csrfCookie);
+                uploadProcess.ShowInTaskbar = false;
+                DialogResult result = uploadProcess.ShowDialog();
+                uploadProcess.Dispose();
                 Cursor = Cursors.Default;
                 if (result == DialogResult.OK)
                 {
