@@ -11,7 +11,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
     /// through CommonMethod under either the "Default" or the "Custom" profile.
     /// </summary>
     public class frmScanSettings : Form {
-        public Form fromFormName;
+        public Form ownerForm;
         readonly string DefaultSetUpPath = Application.StartupPath + Path.DirectorySeparatorChar + "ScanDefault.xml";
         // declarations
         #region Window Designer Variables
@@ -37,10 +37,10 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
         /// <summary>
         /// The owner stays disabled until Cancel or FormClosing sets it back to enabled.
         /// </summary>
-        public frmScanSettings(Form mainformname) {
+        public frmScanSettings(Form ownerForm) {
             InitializeComponent();
-            fromFormName = mainformname;
-            fromFormName.Enabled = false;
+            this.ownerForm = ownerForm;
+            ownerForm.Enabled = false;
         }
 
         private void frmScanSettings_Load(object sender, EventArgs e) {
@@ -96,36 +96,35 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
         /// bound. SetScanSize ignores any index outside its tables.
         /// </summary>
         private void lstScanSize_SelectedIndexChanged(object sender, EventArgs e) {
-            SetScanSize(Convert.ToInt16(lstScanSize.SelectedIndex));
+            SetScanSize(lstScanSize.SelectedIndex);
         }
 
         private void btnSaveSettings_Click(object sender, EventArgs e) {
             try {
-                string tempResolution = Convert.ToString(cmbResolution.SelectedValue);
-                string tempScanType = Convert.ToString(cmbScanType.SelectedValue.ToString());
-                string tempScanSize = Convert.ToString(lstScanSize.SelectedValue.ToString());
+                string resolution = Convert.ToString(cmbResolution.SelectedValue);
+                string scanType = cmbScanType.SelectedValue.ToString();
+                string scanSize = lstScanSize.SelectedValue.ToString();
                 string dualScan = chkEnableDual.Checked ? "1" : "0";
-                string defaultPath = DefaultSetUpPath;
 
 
                 if (chkSetUsDefault.Checked) {
-                    if (!File.Exists(defaultPath)) {
+                    if (!File.Exists(DefaultSetUpPath)) {
                         CommonMethod.CreateSetup();
                     } else {
-                        CommonMethod.UpdateSetup(tempResolution, tempScanType, tempScanSize, dualScan, "Default");
+                        CommonMethod.UpdateSetup(resolution, scanType, scanSize, dualScan, "Default");
                     }
                     // UpdateStatus tells ViewImage which profile was written.
                     ViewImage.UpdateStatus = "UpdatedDefault";
                 } else {
-                    if (!File.Exists(defaultPath)) {
+                    if (!File.Exists(DefaultSetUpPath)) {
                         CommonMethod.CreateSetup();
                     } else {
-                        CommonMethod.UpdateSetup(tempResolution, tempScanType, tempScanSize, dualScan, "Custom");
+                        CommonMethod.UpdateSetup(resolution, scanType, scanSize, dualScan, "Custom");
                     }
                     ViewImage.UpdateStatus = "UpdatedCustom";
                 }
 
-                fromFormName.Activate();
+                ownerForm.Activate();
                 this.Close();
                 this.Dispose();
             } catch {
@@ -136,7 +135,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
 
         private void btnClose_Click(object sender, EventArgs e) {
             try {
-                fromFormName.Enabled = true;
+                ownerForm.Enabled = true;
                 this.Close();
                 this.Dispose();
             } catch {
@@ -166,7 +165,7 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI {
         /// </summary>
         private void frmScanSettings_FormClosing(object sender, FormClosingEventArgs e) {
             try {
-                fromFormName.Enabled = true;
+                ownerForm.Enabled = true;
             }
             catch {
 
