@@ -31,7 +31,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Api
 
             var response = client.Execute(request);
             // Valid comes back as a string, so the accepted spellings are compared below.
-            var valid = new JavaScriptSerializer().Deserialize<SerailzeValue>(response.Content).Valid;
+            var valid = new JavaScriptSerializer().Deserialize<SerializeValue>(response.Content).Valid;
 
             // Only "1", "True" or "true" count as valid. Any other value means invalid, and the
             // comparison is case-sensitive.
@@ -126,7 +126,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Api
 
             logger.Trace("Response: \"{0}\"", response.Content);
 
-            var result = new JavaScriptSerializer().Deserialize<SerailzeClass>(response.Content);
+            var result = new JavaScriptSerializer().Deserialize<SerializeClass>(response.Content);
             // documentId arrives as a string. A missing value converts to 0, and non-numeric text
             // throws FormatException.
             return Convert.ToInt64(result.documentId);
@@ -169,7 +169,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Api
 
             // An empty or non-JSON body makes Deserialize throw or return null, so a failed
             // request does not come back as false.
-            var result = new JavaScriptSerializer().Deserialize<SerailzeClass>(response.Content);
+            var result = new JavaScriptSerializer().Deserialize<SerializeClass>(response.Content);
 
             return result.result;
         }
@@ -199,7 +199,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Api
 
             logger.Trace("Response: \"{0}\"", response.Content);
 
-            var result = new JavaScriptSerializer().Deserialize<SerailzeClass>(response.Content);
+            var result = new JavaScriptSerializer().Deserialize<SerializeClass>(response.Content);
 
             return result.result;
         }

@@ -7,7 +7,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Api
     /// Holds the response fields of the create, upload and update calls. Each call reads only the
     /// field it needs.
     /// </summary>
-    public class SerailzeClass
+    public class SerializeClass
     {
         public String documentId { get; set; }
         public bool result { get; set; }
@@ -16,7 +16,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Api
     /// <summary>
     /// Valid is a string because the server's value is matched against several spellings.
     /// </summary>
-    public class SerailzeValue
+    public class SerializeValue
     {
         public String Valid { get; set; }
         public bool result { get; set; }
