@@ -19,12 +19,12 @@ namespace Zalviria.Exa.DocScan.WinApp.Components
         }
         private void UCThumb_Load(object sender, EventArgs e)
         {
-            var ximg = Image.FromFile(Tag.ToString());
-            btnThumb.BackgroundImage = ximg.GetThumbnailImage(btnThumb.Width, btnThumb.Height,
+            var image = Image.FromFile(Tag.ToString());
+            btnThumb.BackgroundImage = image.GetThumbnailImage(btnThumb.Width, btnThumb.Height,
             new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero);
             // Image.FromFile keeps the file locked until disposal; the thumbnail is a separate
             // bitmap.
-            ximg.Dispose();
+            image.Dispose();
         }
         private bool ThumbnailCallback()
         {

@@ -162,7 +162,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
 
     public static void CreateSetup()
     {
-      string res = "100", sType = "1", sSize = "1", dSacn = "0", scanWith = "true";
+      string res = "100", sType = "1", sSize = "1", dScan = "0", scanWith = "true";
       if (!System.IO.File.Exists(DefaultSetUpPath))
       {
         XmlTextWriter textWriter = new XmlTextWriter(DefaultSetUpPath, System.Text.Encoding.UTF8);
@@ -180,7 +180,7 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
         textWriter.WriteElementString("Resolution", res);
         textWriter.WriteElementString("ScanType", sType);
         textWriter.WriteElementString("ScanSize", sSize);
-        textWriter.WriteElementString("DualScan", dSacn);
+        textWriter.WriteElementString("DualScan", dScan);
         textWriter.WriteEndElement();
 
         //... Custom setting
@@ -285,12 +285,11 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
         string[] path = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Split('\\');
         if (string.IsNullOrEmpty(DriveName))
           DriveName = path[0];
-        imagePath = DriveName + Path.DirectorySeparatorChar + "ScannedImages" + Path.DirectorySeparatorChar + patientID + Path.DirectorySeparatorChar + docLevel + Path.DirectorySeparatorChar + DateTime.Today.ToShortDateString().Replace('/', '-') + @"";
+        imagePath = DriveName + Path.DirectorySeparatorChar + "ScannedImages" + Path.DirectorySeparatorChar + patientID + Path.DirectorySeparatorChar + docLevel + Path.DirectorySeparatorChar + DateTime.Today.ToShortDateString().Replace('/', '-');
         if (!System.IO.Directory.Exists(imagePath))
           System.IO.Directory.CreateDirectory(imagePath);
 
-        DateTime d_time = DateTime.Now;
-        FileName = d_time.ToString("ddMMyyyyHHmmssfff", System.Globalization.CultureInfo.InvariantCulture);
+        FileName = DateTime.Now.ToString("ddMMyyyyHHmmssfff", System.Globalization.CultureInfo.InvariantCulture);
       }
       catch
       {
@@ -393,11 +392,11 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
       if (!Uri.IsWellFormedUriString(updateUrl, UriKind.Absolute))
         return;
 
-      Uri uriBuilder;
-      if (!Uri.TryCreate(updateUrl, UriKind.Absolute, out uriBuilder))
+      Uri updateUri;
+      if (!Uri.TryCreate(updateUrl, UriKind.Absolute, out updateUri))
         return;
 
-      if ((uriBuilder.Scheme == Uri.UriSchemeHttp || uriBuilder.Scheme == Uri.UriSchemeHttps))
+      if ((updateUri.Scheme == Uri.UriSchemeHttp || updateUri.Scheme == Uri.UriSchemeHttps))
       {
         if (MessageBox.Show("There is a new version on the server. Would you like to download it now?", "Question", MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
           System.Diagnostics.Process.Start(updateUrl);
@@ -414,17 +413,17 @@ namespace Zalviria.Exa.DocScan.WinApp.Services
 
     public static void CheckNewVersion(string serverRootUrl, string availableAppVersion)
     {
-      string localVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
+      string localFileVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
 
-      Version serverVersion, localVersion2;
+      Version serverVersion, localVersion;
       if (!string.IsNullOrEmpty(availableAppVersion) && availableAppVersion != "Not Found" &&
-          Version.TryParse(availableAppVersion, out serverVersion) && Version.TryParse(localVersion, out localVersion2))
+          Version.TryParse(availableAppVersion, out serverVersion) && Version.TryParse(localFileVersion, out localVersion))
       {
         serverVersion = NormalizeVersion(serverVersion);
-        localVersion2 = NormalizeVersion(localVersion2);
+        localVersion = NormalizeVersion(localVersion);
 
         // The server version is newer
-        if (localVersion2 < serverVersion)
+        if (localVersion < serverVersion)
         {
           ShowUpdateDialog(serverRootUrl);
         }
