@@ -77,15 +77,15 @@ namespace Zalviria.Exa.DocScan.WinApp
       }
 
       // Check for command line arg
-      Uri args;
-      if (!Uri.TryCreate(eventArgs.CommandLine[0], UriKind.Absolute, out args))
+      Uri uri;
+      if (!Uri.TryCreate(eventArgs.CommandLine[0], UriKind.Absolute, out uri))
       {
         MessageBox.Show("Unable to get parameters. Application is closing now.", "Document Scan Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
         logger.Fatal("Unable to get parameters! Exiting...");
         return false;
       }
       logger.Debug("Parsing args[0]: \"{0}\"", eventArgs.CommandLine[0]);
-      _args = new InputArgs(args);
+      _args = new InputArgs(uri);
       logger.Info("Scan Method: {0}, Doc Level: {1}, Study ID: {2}, Order ID: {3}, Patient ID: {4}, Patient Name: {5}", _args.scanMethod, _args.docLevel, _args.studyID, _args.schID, _args.patID, _args.patName);
 
       // Check scan method

@@ -411,13 +411,13 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                 // old entries in place.
                 this.cmbDocType.Items.Clear();
                 this.cmbDocType.Items.Add(item);
-                foreach(var kvp in docTypeList)
+                foreach(var docType in docTypeList)
                 {
                     // Each entry reads "name~rest". The combo box shows only the part before the
                     // first '~', and the upload later receives that shown name through
                     // cmbDocType.Text. For example, "Referral~7" shows as "Referral".
-                    var text = kvp.Split('~')[0];
-                    var value = kvp;
+                    var text = docType.Split('~')[0];
+                    var value = docType;
                     var docTypeListItem = new System.Web.UI.WebControls.ListItem();
                     docTypeListItem.Text = text;
                     docTypeListItem.Value = value;

@@ -129,9 +129,9 @@ namespace Zalviria.Exa.DocScan.WinApp.ScanUI
                 var docTypeList = this.documentsController.GetDocumentTypes(Target, OfficeID, this.SessionID);
                 this.cmbDocType.Items.Clear();
                 this.cmbDocType.Items.Add(new System.Web.UI.WebControls.ListItem("select", "select"));
-                foreach (var kvp in docTypeList)
+                foreach (var docType in docTypeList)
                 {
-                    this.cmbDocType.Items.Add(new System.Web.UI.WebControls.ListItem(kvp.Split('~')[0], kvp));
+                    this.cmbDocType.Items.Add(new System.Web.UI.WebControls.ListItem(docType.Split('~')[0], docType));
                 }
                 this.cmbDocType.SelectedIndex = 0;
             }
